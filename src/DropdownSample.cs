@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using TMPro;
+
+public class DropdownSample : MonoBehaviour
+{
+    [SerializeField] private TextMeshProUGUI text;
+    [SerializeField] private TMP_Dropdown dropdownWithoutPlaceholder;
+    [SerializeField] private TMP_Dropdown dropdownWithPlaceholder;
+
+   /// <summary>
+   /// Only the placeholder dropdown is checked. A value of -1 there counts as no selection.
+   /// </summary>
+   public void OnButtonClick()
+{
+    text.text =  dropdownWithPlaceholder.value > -1 ? "Selected values:\n" + dropdownWithoutPlaceholder.value + " - " + dropdownWithPlaceholder.value :"Error: Please make a selection";
+}
+
+}
