@@ -3,6 +3,12 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using TMPro;
 
+public enum SeriesBoardSide
+{
+    SeriesA,
+    SeriesB
+}
+
 /// <summary>
 /// Board of ten series bets for one side. A and B produce the same layout with different key
 /// prefixes.

@@ -3,6 +3,12 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using TMPro;
 
+public enum NumberBoardSide
+{
+    Left,
+    Right
+}
+
 /// <summary>
 /// One half of the 00–99 betting grid. Each side holds fifty numbers, laid out in rows of five.
 /// </summary>

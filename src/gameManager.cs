@@ -18,6 +18,13 @@ public class SeriesBet
     public int value;
 }
 
+public enum GameState
+{
+    Betting,
+    Spinning,
+    Result
+}
+
 [System.Serializable]
 public class GameResult
 {
@@ -118,8 +125,8 @@ public class GameManager : MonoBehaviour
         // Initialize boards
         leftNumberBoard.Initialize(this, NumberBoardSide.Left);
         rightNumberBoard.Initialize(this, NumberBoardSide.Right);
-        leftSeriesBoard.Initialize(this, SeriesBoardSide.Left);
-        rightSeriesBoard.Initialize(this, SeriesBoardSide.Right);
+        leftSeriesBoard.Initialize(this, SeriesBoardSide.SeriesA);
+        rightSeriesBoard.Initialize(this, SeriesBoardSide.SeriesB);
 
         // Initialize roulette wheel
         rouletteWheel.Initialize(this);
