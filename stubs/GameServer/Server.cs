@@ -82,10 +82,17 @@ namespace GameServer
                 }
                 Console.WriteLine($"{context.Request.Url.AbsolutePath} -> {code} {reply}");
                 byte[] bytes = Encoding.UTF8.GetBytes(reply);
-                context.Response.StatusCode = code;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes);
-                context.Response.Close();
+                try
+                {
+                    context.Response.StatusCode = code;
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(bytes);
+                    context.Response.Close();
+                }
+                catch (Exception)
+                {
+                    // The client went away, or the server is stopping.
+                }
             }
         }
 

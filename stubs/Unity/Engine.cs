@@ -30,6 +30,8 @@ namespace UnityEngine
         /// <summary>Every log line goes here; the host prints them, the tests read them.</summary>
         public static event Action<string> Logged;
 
+        public static event Action<string> SceneLoaded;
+
         public static void RegisterScene(string name, Action build)
         {
             builders[name] = build;
@@ -57,6 +59,7 @@ namespace UnityEngine
             invokes.RemoveAll(i => !i.owner);
             SceneName = name;
             builders[name]();
+            SceneLoaded?.Invoke(name);
         }
 
         public static IEnumerable<GameObject> Objects()
