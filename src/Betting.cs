@@ -324,8 +324,6 @@ public class Betting : MonoBehaviour
         }
         else
         {
-            // Sends Bettotalamount, which only PrintAll sets; pair generation updates the screen
-            // totals through ShowTotal instead.
             StartCoroutine(BetRequest(gameId, token, gameName, Bettotalamount));
             FindObjectOfType<Records>().PlayMusic2();
         }
@@ -571,6 +569,8 @@ public class Betting : MonoBehaviour
         {
             totalPoints += entry.Value;  // Sum all point values
         }
+
+        Bettotalamount = totalPoints;
 
         // Update UI text fields if assigned
         if (TotalCount != null)

@@ -108,11 +108,29 @@ namespace Game.Tests
         }
 
         /// <summary>Logs in through the Login scene and waits for the Lobby.</summary>
-        public void LogIn(string password = Password)
+        public void LogIn(string password = Password, string mobile = Mobile)
         {
-            Do("type Login.mobile " + Mobile, "type Login.password " + password, "click Login.LoginHand");
+            Do("type Login.mobile " + mobile, "type Login.password " + password, "click Login.LoginHand");
             Assert.True(RunUntil(() => Engine.SceneName == "Lobby"), Output.ToString());
             Frame();
+        }
+
+        /// <summary>Logs in and opens the Game scene once its first result is shown.</summary>
+        public void EnterGame(string password = Password, string mobile = Mobile)
+        {
+            LogIn(password, mobile);
+            Do("click Home.Open_kholo");
+            Assert.True(RunUntil(() => Engine.SceneName == "Game" && Text("SpinWheelGame.last1") != ""), Output.ToString());
+        }
+
+        /// <summary>Waits, when the round is in its last 20 s, for the next one, so that bets are open.</summary>
+        public static void WaitForOpenRound()
+        {
+            long left = 300_000 - (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 10_000) % 300_000;
+            if (left < 20_000)
+            {
+                Thread.Sleep((int)left + 500);
+            }
         }
 
         /// <summary>Posts to the server as a client would, for what a test needs set up.</summary>
