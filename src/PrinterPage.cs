@@ -19,7 +19,7 @@ public class PrinterPage : MonoBehaviour
     public void OnPrintButtonClick()
     {
         string data = FindObjectOfType<Records>().VIewMoreData;
-        string gameId = "123456";
+        string gameId = FindObjectOfType<Records>().ViewGameId;
 
         string receipt = FormatData1(data, gameId);
 

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -80,6 +81,7 @@ namespace Game.Tests
         public void GeneratedPairsArePlacedWithTheirTotal()
         {
             World.WaitForOpenRound();
+            string printer = World.InstallPrinter(true);
             using var world = new World();
             world.EnterGame();
             world.Do("type Betting.valueA 12", "type Betting.Amount 10", "toggle Betting.myCheckbox on", "click Betting.GeneratePairs");
@@ -96,6 +98,28 @@ namespace Game.Tests
             world.Do("click Betting.BetPlace");
             Assert.True(world.RunUntil(() => world.Text("Betting.user_wallet") == "930.00"), world.Output.ToString());
             Assert.Equal("Bet placed", world.Text("Betting.Error_"));
+            string receipt = File.ReadAllText(printer);
+            Assert.Contains("Total Bets   : 7", receipt);
+            Assert.Contains("Total Amount : Rs. 70", receipt);
+            Assert.Equal("0", world.Text("Betting.TotalbetAmount"));
+        }
+
+        [Fact]
+        public void TestPrintReachesTheSpoolerOnlyWhenThePrinterIsInstalled()
+        {
+            string missing = World.InstallPrinter(false);
+            using var world = new World();
+            world.EnterGame();
+            world.Do("click RawPrinterHelper.TestPrint");
+            Assert.True(world.Printed("Cannot print: Printer not available"));
+            Assert.False(File.Exists(missing));
+
+            string printer = World.InstallPrinter(true);
+            world.Do("click RawPrinterHelper.TestPrint");
+            string receipt = File.ReadAllText(printer);
+            Assert.Contains("Game ID : TEST-", receipt);
+            Assert.Contains("12   Rs. 100    04   Rs. 50", receipt);
+            Assert.Contains("Total Amount : Rs. 500", receipt);
         }
 
         [Fact]
@@ -114,6 +138,7 @@ namespace Game.Tests
         public void RecordsPageThroughTicketsAndShowOneOnTheBoard()
         {
             World.WaitForOpenRound();
+            string printer = World.InstallPrinter(true);
             using var world = new World();
             world.EnterGame();
             string token = PlayerPrefs.GetString("user_token");
@@ -136,7 +161,14 @@ namespace Game.Tests
             Assert.Equal(Color.red, world.Host.Get<TMPro.TMP_Text>("Records.betsPanel[12]").color);
             Assert.Equal("50", world.Text("Records.betsPanel[103]"));
             Assert.Equal("0", world.Text("Records.betsPanel[7]"));
-            Assert.Equal(world.Text("Records.DespositeConatiner/0/gameid"), world.Text("Records.GameidShow"));
+            string gameId = world.Text("Records.DespositeConatiner/0/gameid");
+            Assert.Equal(gameId, world.Text("Records.GameidShow"));
+
+            world.Do("click Records.PrinThis", "click PrinterPage.OnPrintButtonClick");
+            string receipt = File.ReadAllText(printer);
+            Assert.Contains("Game ID : " + gameId, receipt);
+            Assert.Contains("12   Rs 100     A3   Rs 50", receipt);
+            Assert.Contains("Game ID: " + gameId, File.ReadAllText(Path.Combine(Application.persistentDataPath, "PrintReceipt.txt")));
 
             world.Do("click Records.NextPage");
             Assert.True(world.RunUntil(() => world.Text("Records.ShowPage") == "2/2"));

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
@@ -131,6 +132,24 @@ namespace Game.Tests
             {
                 Thread.Sleep((int)left + 500);
             }
+        }
+
+        [DllImport("libc", CharSet = CharSet.Ansi)]
+        static extern int setenv(string name, string value, int overwrite);
+
+        /// <summary>Points the spooler stand-in at a new folder, with RawPrinterHelper's printer installed or not; answers the printer's file.</summary>
+        public static string InstallPrinter(bool installed)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "printers-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string printer = Path.Combine(dir, "RP 3200 Plus_ch");
+            if (installed)
+            {
+                File.WriteAllText(printer, "");
+            }
+            // The spooler reads the process environment, which Environment.SetEnvironmentVariable does not change.
+            setenv("WINSPOOL_DIR", dir, 1);
+            return printer;
         }
 
         /// <summary>Posts to the server as a client would, for what a test needs set up.</summary>
