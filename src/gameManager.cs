@@ -218,6 +218,8 @@ public class GameManager : MonoBehaviour
         {
             PlaceSeriesBet(seriesKey, selectedCoin);
         }
+
+        UpdateNumberBoards();
     }
 
     public void PlaceCoinBet(int number, int coinValue)
@@ -362,8 +364,8 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Selections and bets are carried into the next round; boards are only switched off at the
-    /// cutoff here.
+    /// Selections and bets are carried into the next round; the boards, switched off at the
+    /// cutoff, are opened again.
     /// </summary>
     private void StartNewRound()
     {
@@ -371,6 +373,10 @@ public class GameManager : MonoBehaviour
         isBettingAllowed = true;
         isSpinning = false;
         currentTime = gameDuration;
+        leftNumberBoard.SetInteractable(true);
+        rightNumberBoard.SetInteractable(true);
+        leftSeriesBoard.SetInteractable(true);
+        rightSeriesBoard.SetInteractable(true);
 
         UpdateUI();
         // Don't clear selection immediately - let players see their previous bets
@@ -388,6 +394,9 @@ public class GameManager : MonoBehaviour
     {
         leftNumberBoard.UpdateDisplay(selectedNumbers, pointsOnNumbers);
         rightNumberBoard.UpdateDisplay(selectedNumbers, pointsOnNumbers);
+        List<string> selectedSeries = seriesPoints.Where(s => s.value > 0).Select(s => s.key).ToList();
+        leftSeriesBoard.UpdateDisplay(selectedSeries, seriesPoints);
+        rightSeriesBoard.UpdateDisplay(selectedSeries, seriesPoints);
     }
 
     private void UpdateUI()
