@@ -56,8 +56,8 @@ public class RouletteWheel : MonoBehaviour
         // A new spin is ignored while one is running.
         if (isSpinning) return;
 
-        currentResult.winNumber = winNumber;
-        currentResult.xValue = xValue;
+        // A new result each spin: GameManager keeps the earlier ones in its history.
+        currentResult = new GameResult { winNumber = winNumber, xValue = xValue };
 
         StartCoroutine(SpinWheels(duration));
     }

@@ -67,6 +67,9 @@ namespace Game.Tests
             world.Do("press GameManager.leftNumberBoard 12");
             Assert.Equal("10", world.Text("GameManager.totalBetText"));
             Assert.Equal("10", world.Text(Left + "6/pointsBadge/pointsText"));
+
+            world.Run(60f);
+            Assert.Equal(result, world.Text("GameManager.historyContainer/1"));
         }
     }
 }
