@@ -17,7 +17,7 @@ namespace Example
     public sealed class Host : IDisposable
     {
         readonly TextWriter output;
-        readonly Dictionary<UnityEngine.Object, string> screen = new Dictionary<UnityEngine.Object, string>();
+        readonly Dictionary<UnityEngine.Object, string> screen = new Dictionary<UnityEngine.Object, string>(ReferenceEqualityComparer.Instance);
         Dictionary<GameObject, string> names;
 
         public Host(TextWriter output)
@@ -77,7 +77,7 @@ namespace Example
                     Engine.Guard(() => Get<TMP_Dropdown>(words[1]).value = int.Parse(rest));
                     break;
                 case "click":
-                    Click(words[1], words.Length > 2 ? line.Trim().Split(' ', 3)[2] : null);
+                    Click(words[1], words.Length > 2 ? rest : null);
                     break;
                 case "press":
                     Press(words[1], rest);
@@ -196,7 +196,7 @@ namespace Example
         {
             List<GameObject> all = Engine.Objects().ToList();
             var counts = all.GroupBy(go => go.name).ToDictionary(g => g.Key, g => g.Count());
-            names = new Dictionary<GameObject, string>();
+            names = new Dictionary<GameObject, string>(ReferenceEqualityComparer.Instance);
             foreach (GameObject go in all.Where(go => !IsPrefab(go)))
             {
                 names[go] = NameOf(go, counts);

@@ -51,10 +51,10 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            GameObject source = original is Component c ? c.gameObject : (GameObject)(Object)original;
+            var source = (GameObject)(Object)original;
             GameObject copy = Cloner.Clone(source, parent);
             copy.name = source.name + "(Clone)";
-            return original is Component ? (T)(Object)copy.GetComponent(original.GetType()) : (T)(Object)copy;
+            return (T)(Object)copy;
         }
 
         public static void Destroy(Object obj)
@@ -207,11 +207,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get; set; }
 
         public int childCount => children.Count;
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
 
         public void SetParent(Transform newParent)
         {

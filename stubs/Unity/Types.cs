@@ -270,12 +270,6 @@ namespace UnityEngine
         {
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         }
-
-        // Forgets what is in memory, so the next read loads the saved file as a new start does.
-        internal static void Reload()
-        {
-            values = null;
-        }
     }
 
     /// <summary>Public fields to and from JSON, handed on to System.Text.Json.</summary>

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace Game.Tests
@@ -81,6 +80,7 @@ namespace Game.Tests
         [Fact]
         public void TodayShowsTheCommissionAndTheClaimRefreshesHome()
         {
+            World.WaitForOpenRound();
             using var world = new World();
             world.LogIn();
             string token = PlayerPrefs.GetString("user_token");
@@ -99,11 +99,11 @@ namespace Game.Tests
             world.Do("click TodayAPI.CallTakeClaim");
             Assert.True(world.RunUntil(() => world.Printed("Claim Failed: Nothing to claim")));
 
-            string now = DateTime.Now.AddHours(1).ToString("HH:mm");
-            PlayerPrefs.SetString("claim_open", now);
+            PlayerPrefs.SetString("claim_open", "23:59");
+            PlayerPrefs.SetString("claim_close", "00:00");
             world.Host.Load("Lobby");
             world.Frame();
-            Assert.Equal(DateTime.Now.Hour == 23, world.Shown("TodayAPI.HideClaim"));
+            Assert.False(world.Shown("TodayAPI.HideClaim"));
         }
     }
 }
