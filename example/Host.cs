@@ -55,39 +55,44 @@ namespace Example
         public float Do(string line)
         {
             string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0)
-            {
-                return 0f;
-            }
             string rest = words.Length > 2 ? words[2] : "";
-            switch (words[0])
+            float wait = 0f;
+            // A click whose script throws, or an action on a missing object, is logged as the
+            // engine logs a failing button, and the host goes on.
+            Engine.Guard(() =>
             {
-                case "wait":
-                    return float.Parse(words[1], CultureInfo.InvariantCulture);
-                case "quit":
-                    Engine.QuitRequested = true;
-                    break;
-                case "type":
-                    Get<TMP_InputField>(words[1]).text = rest;
-                    break;
-                case "toggle":
-                    Engine.Guard(() => Get<Toggle>(words[1]).isOn = rest == "on");
-                    break;
-                case "choose":
-                    Engine.Guard(() => Get<TMP_Dropdown>(words[1]).value = int.Parse(rest));
-                    break;
-                case "click":
-                    Click(words[1], words.Length > 2 ? rest : null);
-                    break;
-                case "press":
-                    Press(words[1], rest);
-                    break;
-                default:
-                    output.WriteLine("unknown action: " + line);
-                    break;
-            }
+                switch (words.FirstOrDefault())
+                {
+                    case null:
+                        break;
+                    case "wait":
+                        wait = float.Parse(words[1], CultureInfo.InvariantCulture);
+                        break;
+                    case "quit":
+                        Engine.QuitRequested = true;
+                        break;
+                    case "type":
+                        Get<TMP_InputField>(words[1]).text = rest;
+                        break;
+                    case "toggle":
+                        Get<Toggle>(words[1]).isOn = rest == "on";
+                        break;
+                    case "choose":
+                        Get<TMP_Dropdown>(words[1]).value = int.Parse(rest);
+                        break;
+                    case "click":
+                        Click(words[1], words.Length > 2 ? rest : null);
+                        break;
+                    case "press":
+                        Press(words[1], rest);
+                        break;
+                    default:
+                        output.WriteLine("unknown action: " + line);
+                        break;
+                }
+            });
             Show();
-            return 0f;
+            return wait;
         }
 
         public GameObject Find(string name)
@@ -115,11 +120,7 @@ namespace Example
                 output.WriteLine("no button for " + target);
                 return;
             }
-            Engine.Guard(() =>
-            {
-                object[] args = method.GetParameters().Select(p => Argument(p.ParameterType, arg)).ToArray();
-                method.Invoke(script, args);
-            });
+            method.Invoke(script, method.GetParameters().Select(p => Argument(p.ParameterType, arg)).ToArray());
         }
 
         object Argument(Type type, string arg)
