@@ -197,8 +197,9 @@ namespace GameServer
             var bets = request.GetProperty("bets").EnumerateArray()
                 .Select(b => (number: Text(b, "betNumber"), amount: b.GetProperty("betAmount").GetInt32())).ToList();
             double total = request.GetProperty("Total_betamount").GetDouble();
+            long open = OpenPeriod();
             string reason = null;
-            if (Text(request, "periodid") != OpenPeriod().ToString())
+            if (Text(request, "periodid") != open.ToString())
             {
                 reason = "Betting closed";
             }
@@ -215,7 +216,7 @@ namespace GameServer
                 return new { status = 2, message = reason };
             }
             user.wallet -= total;
-            var ticket = new Ticket { id = nextId++, user = user, period = OpenPeriod(), bets = bets, time = DateTime.Now, gamename = Text(request, "gamename") };
+            var ticket = new Ticket { id = nextId++, user = user, period = open, bets = bets, time = DateTime.Now, gamename = Text(request, "gamename") };
             tickets.Add(ticket);
             return new { status = 1, gameid = ticket.gameid, user_wallet = user.wallet, message = "Bet placed" };
         }

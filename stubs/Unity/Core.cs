@@ -66,9 +66,9 @@ namespace UnityEngine
         {
             if (obj is GameObject go)
             {
-                go.transform.SetParent(null);
-                Engine.roots.Remove(go);
+                // Marked first, so that leaving its parent does not make it a root again.
                 go.MarkDestroyed();
+                go.transform.SetParent(null);
             }
             else if (obj is Component comp && comp)
             {
