@@ -247,6 +247,11 @@ public class BetDialog : MonoBehaviour
 
     private void ApplyJodiBets(List<string> jodis, int points)
     {
+        if (!gameManager.PlaceJodiBet(jodis.Count * points))
+        {
+            return;
+        }
+
         foreach (string jodi in jodis)
         {
             // Pairs such as "05" parse to 5, so a leading zero maps onto the single-digit number.
@@ -258,8 +263,6 @@ public class BetDialog : MonoBehaviour
                     gameManager.GetPointsOnNumbers()[number] = new BetInfo();
                 }
 
-                // Adds to the jodi points only; this path does not check the balance or change the
-                // GameManager total bet.
                 gameManager.GetPointsOnNumbers()[number].jodi += points;
 
                 // Add to selected numbers if not already selected
@@ -269,6 +272,8 @@ public class BetDialog : MonoBehaviour
                 }
             }
         }
+
+        gameManager.UpdateNumberBoards();
     }
 
     private void ClearInputs()

@@ -264,6 +264,22 @@ public class GameManager : MonoBehaviour
         UpdateUI();
     }
 
+    /// <summary>
+    /// Counts the bet dialog's whole calculated bet in the total, refused as a coin is when the
+    /// balance can't cover it.
+    /// </summary>
+    public bool PlaceJodiBet(int points)
+    {
+        if (currentBalance < totalBet + points)
+        {
+            return false;
+        }
+
+        totalBet += points;
+        UpdateUI();
+        return true;
+    }
+
     public void OnBetCombineMaker()
     {
         if (!isBettingAllowed) return;
@@ -304,8 +320,6 @@ public class GameManager : MonoBehaviour
             // The last entry is taken as the latest bet, but Dictionary order is not guaranteed to
             // follow insertion once entries have been removed.
             var lastBet = pointsOnNumbers.Last();
-            // Jodi points are subtracted too, even though they were never added to totalBet; the
-            // clamp below stops the total going negative.
             int totalBetOnNumber = lastBet.Value.coin + lastBet.Value.jodi;
             totalBet -= totalBetOnNumber;
             selectedNumbers.Remove(lastBet.Key);
@@ -390,7 +404,7 @@ public class GameManager : MonoBehaviour
         rightSeriesBoard.SetInteractable(false);
     }
 
-    private void UpdateNumberBoards()
+    public void UpdateNumberBoards()
     {
         leftNumberBoard.UpdateDisplay(selectedNumbers, pointsOnNumbers);
         rightNumberBoard.UpdateDisplay(selectedNumbers, pointsOnNumbers);

@@ -40,6 +40,8 @@ namespace Game.Tests
             Assert.True(world.Shown("BetDialog.dialogPanel"));
             Assert.Equal("6", world.Text("BetDialog.totalNumbersText"));
             Assert.Equal("60", world.Text("BetDialog.calculatedBetText"));
+            Assert.Equal("60", world.Text("GameManager.totalBetText"));
+            Assert.Equal("10", world.Text(Left + "6/pointsBadge/pointsText"));
 
             world.Do("toggle BetDialog.selfToggle on", "press BetDialog calculateButton");
             Assert.Equal("90", world.Text("BetDialog.calculatedBetText"));
@@ -47,8 +49,15 @@ namespace Game.Tests
             world.Do("toggle BetDialog.jodiToggle on", "type BetDialog.valueBInput 34", "type BetDialog.valueAInput 12", "press BetDialog calculateButton");
             Assert.True(world.Shown("BetDialog.valueBContainer"));
             Assert.Equal("4", world.Text("BetDialog.totalNumbersText"));
-            world.Do("press BetDialog closeButton");
+            Assert.Equal("190", world.Text("GameManager.totalBetText"));
+
+            world.Do("type BetDialog.pointsInput 5000", "press BetDialog calculateButton");
+            Assert.Equal("20000", world.Text("BetDialog.calculatedBetText"));
+            Assert.Equal("190", world.Text("GameManager.totalBetText"));
+            Assert.Equal("20", world.Text(Left + "6/pointsBadge/pointsText"));
+            world.Do("press BetDialog closeButton", "click GameManager.OnBetOK");
             Assert.False(world.Shown("BetDialog.dialogPanel"));
+            Assert.Equal("810", world.Text("GameManager.balanceText"));
         }
 
         [Fact]
