@@ -189,7 +189,7 @@ namespace GameServer
         {
             var data = results.OrderByDescending(r => r.Key).Take(5)
                 .Select(r => new { periodid = r.Key.ToString(), xvalue = r.Value.x, win_number = r.Value.number });
-            return new { status = 1, user_wallet = user.wallet, winner = (long)user.winner, periodid = OpenPeriod().ToString(), data };
+            return new { status = 1, user_wallet = user.wallet + user.winamount, winner = (long)user.winner, periodid = OpenPeriod().ToString(), data };
         }
 
         object PlaceBets(User user, JsonElement request)
@@ -203,11 +203,15 @@ namespace GameServer
             {
                 reason = "Betting closed";
             }
+            else if (bets.Count == 0)
+            {
+                reason = "No bets placed";
+            }
             else if (Math.Abs(total - bets.Sum(b => b.amount)) > 0.001)
             {
                 reason = "Total bet amount does not match the bets";
             }
-            else if (total > user.wallet)
+            else if (total > user.wallet + user.winamount)
             {
                 reason = "Your wallet is not sufficient";
             }
@@ -215,10 +219,13 @@ namespace GameServer
             {
                 return new { status = 2, message = reason };
             }
-            user.wallet -= total;
+            // The wallet pays first, then the collected winnings.
+            double fromWallet = Math.Min(total, user.wallet);
+            user.wallet -= fromWallet;
+            user.winamount -= total - fromWallet;
             var ticket = new Ticket { id = nextId++, user = user, period = open, bets = bets, time = DateTime.Now, gamename = Text(request, "gamename") };
             tickets.Add(ticket);
-            return new { status = 1, gameid = ticket.gameid, user_wallet = user.wallet, message = "Bet placed" };
+            return new { status = 1, gameid = ticket.gameid, user_wallet = user.wallet + user.winamount, message = "Bet placed" };
         }
 
         object TakeWinnings(User user, JsonElement request)

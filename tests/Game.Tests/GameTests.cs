@@ -34,11 +34,20 @@ namespace Game.Tests
         [Fact]
         public void TakeAmountCollectsTheWinnings()
         {
+            World.WaitForOpenRound();
             using var world = new World();
             world.EnterGame("meena456", "9123456780");
             world.Do("click SpinWheelGame.TakeAmount_");
             Assert.True(world.RunUntil(() => world.Text("Betting.Error_") == "No winnings to take"));
             Assert.Equal("290.00", world.Text("SpinWheelGame.userwallet"));
+
+            // The wallet alone (250) can't cover this slip; the collected winnings (40) make it up.
+            world.Do("click Betting.CoinsChange 70", "click Betting.Bet 12", "click Betting.Bet 34", "click Betting.Bet 56", "click Betting.Bet 78", "click Betting.BetPlace");
+            Assert.True(world.RunUntil(() => world.Text("Betting.user_wallet") == "10.00"), world.Output.ToString());
+            Assert.Equal("Bet placed", world.Text("Betting.Error_"));
+
+            world.Do("click Betting.BetPlace");
+            Assert.True(world.RunUntil(() => world.Text("Betting.Error_") == "No bets placed"), world.Output.ToString());
         }
 
         [Fact]
