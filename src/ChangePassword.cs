@@ -77,7 +77,7 @@ public class ChangePasswordAPI : MonoBehaviour
     IEnumerator SendChangePasswordRequest(string jsonData)
     {
 
-        UnityWebRequest request = new UnityWebRequest(apiUrl, "POST");
+        using UnityWebRequest request = new UnityWebRequest(apiUrl, "POST");
         byte[] bodyRaw = Encoding.UTF8.GetBytes(jsonData);
 
         request.uploadHandler = new UploadHandlerRaw(bodyRaw);

@@ -44,7 +44,7 @@ public class DepositHistory : MonoBehaviour
 
         string jsonData = JsonUtility.ToJson(new DepositRequest { token = token });
 
-        UnityWebRequest www = new UnityWebRequest(apiUrl, "POST");
+        using UnityWebRequest www = new UnityWebRequest(apiUrl, "POST");
         byte[] bodyRaw = new System.Text.UTF8Encoding().GetBytes(jsonData);
         www.uploadHandler = new UploadHandlerRaw(bodyRaw);
         www.downloadHandler = new DownloadHandlerBuffer();

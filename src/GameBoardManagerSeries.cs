@@ -70,11 +70,11 @@ public class SeriesBoard: MonoBehaviour
 
     void CreateSeriesCells()
     {
-        // Clear existing cells
-        foreach (Transform child in gridContainer)
+        // Clear existing cells from the last, since each removal shifts the ones after it.
+        for (int i = gridContainer.childCount - 1; i >= 0; i--)
         {
             // Removed immediately so the grid count is exactly the ten new cells.
-            DestroyImmediate(child.gameObject);
+            DestroyImmediate(gridContainer.GetChild(i).gameObject);
         }
 
         seriesCells.Clear();

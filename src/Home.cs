@@ -47,7 +47,7 @@ public class Home : MonoBehaviour
 
         Debug.Log("Request => " + url + "livewalletdata");
 
-        UnityWebRequest www = new UnityWebRequest(url + "livewalletdata", "POST");
+        using UnityWebRequest www = new UnityWebRequest(url + "livewalletdata", "POST");
         www.uploadHandler = new UploadHandlerRaw(bodyRaw);
         www.downloadHandler = new DownloadHandlerBuffer();
         www.SetRequestHeader("Content-Type", "application/json");

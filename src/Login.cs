@@ -32,7 +32,7 @@ public class Login : MonoBehaviour
 
     public void downloadapp()
     {
-        Application.OpenURL(Baseurl);
+        Application.OpenURL(Baseurl + downloadapk);
     }
 
 

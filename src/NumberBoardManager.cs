@@ -78,12 +78,12 @@ public class NumberBoard : MonoBehaviour
 
     void CreateNumberCells()
     {
-        // Clear existing cells
-        foreach (Transform child in gridContainer)
+        // Clear existing cells from the last, since each removal shifts the ones after it.
+        for (int i = gridContainer.childCount - 1; i >= 0; i--)
         {
             // DestroyImmediate removes old cells before new ones are added, so the grid never lays
             // out stale and fresh cells together.
-            DestroyImmediate(child.gameObject);
+            DestroyImmediate(gridContainer.GetChild(i).gameObject);
         }
 
         numberCells.Clear();

@@ -7,6 +7,9 @@ using System.Collections.Generic;
 
 public class PrinterPage : MonoBehaviour
 {
+    [SerializeField]
+    private string printerName = "RP 3200 Plus_ch";
+
     // ESC/POS Commands
     private const string INIT_PRINTER = "\x1B@";
     private const string ALIGN_CENTER = "\x1B\x61\x01";
@@ -25,8 +28,7 @@ public class PrinterPage : MonoBehaviour
 
         // Save to file
         string filePath = Path.Combine(Application.persistentDataPath, "PrintReceipt.txt");
-        // The receipt, including its raw escape bytes, is written to the file, so the file viewer
-        // shows them as control characters.
+        // The receipt, including its raw escape bytes, is kept in the file that is printed.
         File.WriteAllText(filePath, receipt, Encoding.UTF8);
 
         PrintFile(filePath);
@@ -113,16 +115,11 @@ public class PrinterPage : MonoBehaviour
     {
         try
         {
-            // Open file with default app (Notepad for .txt)
-            Process.Start(new ProcessStartInfo
+            // Sent raw, so the printer itself reads the ESC/POS commands.
+            if (RawPrinterHelper.SendStringToPrinter(printerName, File.ReadAllText(filePath, Encoding.UTF8)))
             {
-                FileName = filePath,
-                UseShellExecute = true
-            });
-
-            // Process.Start with UseShellExecute hands the file to whatever app the OS associates
-            // with .txt; this logs success once the app is launched, not once anything prints.
-            UnityEngine.Debug.Log("🖨️ Receipt file opened for printing.");
+                UnityEngine.Debug.Log("🖨️ Receipt file printed.");
+            }
         }
         catch (Exception ex)
         {

@@ -117,10 +117,12 @@ public class Records : MonoBehaviour
                 Jsondatasave = responseText;
 
                 DepositeResponse response = JsonUtility.FromJson<DepositeResponse>(responseText);
-                // response is read before the null check below, so a body that parses to null
-                // throws here.
-                Total_page = response.totalPages;
-                ShowPage.text = current_Page.ToString() + "/" + Total_page.ToString();
+                // A body that parses to null keeps the page count shown and clears the list below.
+                if (response != null)
+                {
+                    Total_page = response.totalPages;
+                    ShowPage.text = current_Page.ToString() + "/" + Total_page.ToString();
+                }
 
                 // An empty page clears the list instead of leaving the previous page's rows on
                 // screen.

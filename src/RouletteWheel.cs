@@ -93,11 +93,11 @@ public class RouletteWheel : MonoBehaviour
 
             // Apply rotations
             outerWheel.eulerAngles = new Vector3(0, 0,
-                Mathf.LerpAngle(outerInitial.z, outerTargetAngle, curvedT));
+                Mathf.Lerp(outerInitial.z, outerTargetAngle, curvedT));
             middleWheel.eulerAngles = new Vector3(0, 0,
-                Mathf.LerpAngle(middleInitial.z, middleTargetAngle, curvedT));
+                Mathf.Lerp(middleInitial.z, middleTargetAngle, curvedT));
             innerWheel.eulerAngles = new Vector3(0, 0,
-                Mathf.LerpAngle(innerInitial.z, innerTargetAngle, curvedT));
+                Mathf.Lerp(innerInitial.z, innerTargetAngle, curvedT));
 
             yield return null;
         }

@@ -177,8 +177,8 @@ public class SpinWheelGame : MonoBehaviour
             }
 
             // Clearing both flags near the slot's end re-arms the 6-second trigger for the next
-            // slot.
-            if (timeLeft <= 1f)
+            // slot; a trigger still armed above 6 s means the checks stepped over that last second.
+            if (timeLeft <= 1f || (apiCalled && timeLeft > 6f))
             {
                 StopMusic();
                 StartNewRound();

@@ -192,7 +192,7 @@ public class TodayAPI : MonoBehaviour
         string jsonData = JsonUtility.ToJson(req);
         byte[] body = System.Text.Encoding.UTF8.GetBytes(jsonData);
         Debug.Log(url + "takeclaim");
-        UnityWebRequest request = new UnityWebRequest(url + "takeclaim");
+        using UnityWebRequest request = new UnityWebRequest(url + "takeclaim");
         request.method = "POST";
         request.uploadHandler = new UploadHandlerRaw(body);
         request.downloadHandler = new DownloadHandlerBuffer();

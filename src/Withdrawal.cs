@@ -68,7 +68,7 @@ public class WithdrawalAPI : MonoBehaviour
 
     IEnumerator SendWithdrawalRequest(string jsonData)
     {
-        UnityWebRequest www = new UnityWebRequest(apiUrl, "POST");
+        using UnityWebRequest www = new UnityWebRequest(apiUrl, "POST");
 
         byte[] bodyRaw = Encoding.UTF8.GetBytes(jsonData);
         www.uploadHandler = new UploadHandlerRaw(bodyRaw);

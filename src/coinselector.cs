@@ -35,10 +35,10 @@ public class CoinSelector : MonoBehaviour
     /// </summary>
     private void CreateCoinButtons()
     {
-        // Clear existing buttons
-        foreach (Transform child in coinContainer)
+        // Clear existing buttons from the last, since each removal shifts the ones after it.
+        for (int i = coinContainer.childCount - 1; i >= 0; i--)
         {
-            DestroyImmediate(child.gameObject);
+            DestroyImmediate(coinContainer.GetChild(i).gameObject);
         }
         coinButtons.Clear();
 

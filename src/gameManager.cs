@@ -418,8 +418,8 @@ public class GameManager : MonoBehaviour
         balanceText.text = (currentBalance - totalBet).ToString();
         totalBetText.text = totalBet.ToString();
         winnerText.text = currentWinner.ToString("00");
-        // A winning number of 0 shows as "--" here, the same as before any spin.
-        currentWinnerText.text = currentWinner == 0 ? "--" : currentWinner.ToString("00");
+        // Before any spin the winner shows as "--"; a winning number of 0 shows as "00".
+        currentWinnerText.text = gameHistory.Count == 0 ? "--" : currentWinner.ToString("00");
     }
 
     private void UpdateHistory()

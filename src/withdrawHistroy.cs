@@ -58,7 +58,7 @@ public class withdrawHistroy : MonoBehaviour
         string jsonData = JsonUtility.ToJson(data);
 
         // API POST Request
-        UnityWebRequest www = new UnityWebRequest(url, "POST");
+        using UnityWebRequest www = new UnityWebRequest(url, "POST");
         byte[] bodyRaw = new UTF8Encoding().GetBytes(jsonData);
 
         www.uploadHandler = new UploadHandlerRaw(bodyRaw);

@@ -204,9 +204,26 @@ namespace UnityEngine
 
         public Transform parent { get; private set; }
 
-        public Vector3 eulerAngles { get; set; }
+        Vector3 euler;
+
+        // Read back within 0 to 360 degrees, as the engine gives them.
+        public Vector3 eulerAngles
+        {
+            get => euler;
+            set => euler = new Vector3(Degrees(value.x), Degrees(value.y), Degrees(value.z));
+        }
+
+        static float Degrees(float angle)
+        {
+            return (angle % 360f + 360f) % 360f;
+        }
 
         public int childCount => children.Count;
+
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
 
         public void SetParent(Transform newParent)
         {

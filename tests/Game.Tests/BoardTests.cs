@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace Game.Tests
 {
     public class BoardTests
@@ -68,7 +70,16 @@ namespace Game.Tests
             world.Do("press GameManager.leftNumberBoard 12");
             Assert.Equal("0", world.Text("GameManager.totalBetText"));
 
-            world.Run(12f);
+            // The wheel makes its extra turns on the way to the result, not only the short way there.
+            Transform wheel = world.Host.Find("RouletteWheel.outerWheel").transform;
+            float turned = 0f;
+            for (float t = 0; t < 12f; t += 0.05f)
+            {
+                float before = wheel.eulerAngles.z;
+                world.Frame();
+                turned += ((wheel.eulerAngles.z - before) % 360f + 540f) % 360f - 180f;
+            }
+            Assert.True(turned > 5 * 360f, turned.ToString());
             string result = world.Text("GameManager.historyContainer/0");
             Assert.Matches(@"^\d\d \* [1-6]$", result);
             Assert.Equal(result.Substring(0, 2), world.Text("GameManager.winnerText"));

@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -29,6 +32,25 @@ namespace Game.Tests
             Assert.Equal("bgMusicfalse", world.Host.Get<Image>("SpinWheelGame.XImages").sprite.name);
             world.Do("click SpinWheelGame.BGSound SpinWheelGame.XImages");
             Assert.True(world.Host.Get<AudioSource>("SpinWheelGame.BGMusic").isPlaying);
+
+            // Eight-second rounds, with no check from 1.5 s before one ends until just after: the next
+            // round still fetches and spins its result.
+            UnityEngine.Object.FindObjectOfType<SpinWheelGame>().slotDuration = 8f;
+            float Left() => 8f - (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 10_000) % 8_000 / 1000f;
+            void RunWhile(Func<bool> condition)
+            {
+                while (condition())
+                {
+                    world.Frame();
+                    Thread.Sleep(5);
+                }
+            }
+            RunWhile(() => Left() < 7f);
+            RunWhile(() => Left() > 1.5f);
+            int spins = Regex.Matches(world.Output.ToString(), "Spin stopped").Count;
+            Thread.Sleep((int)((Left() + 0.3f) * 1000));
+            RunWhile(() => Left() > 2.5f);
+            Assert.Equal(spins + 1, Regex.Matches(world.Output.ToString(), "Spin stopped").Count);
         }
 
         [Fact]
@@ -178,6 +200,7 @@ namespace Game.Tests
             Assert.Contains("Game ID : " + gameId, receipt);
             Assert.Contains("12   Rs 100     A3   Rs 50", receipt);
             Assert.Contains("Game ID: " + gameId, File.ReadAllText(Path.Combine(Application.persistentDataPath, "PrintReceipt.txt")));
+            Assert.Contains("Game ID: " + gameId, File.ReadAllText(printer));
 
             world.Do("click Records.NextPage");
             Assert.True(world.RunUntil(() => world.Text("Records.ShowPage") == "2/2"));

@@ -35,7 +35,7 @@ namespace Game.Tests
             Assert.True(world.RunUntil(() => world.Shown("Login.DownloadScreen")));
 
             world.Do("click Login.downloadapp");
-            Assert.True(world.Printed("Application.OpenURL " + world.Url));
+            Assert.True(world.Printed("Application.OpenURL " + world.Url + Object.FindObjectOfType<Login>().downloadapk));
         }
 
         [Fact]
