@@ -37,19 +37,11 @@ namespace Game.Tests
             // round still fetches and spins its result.
             UnityEngine.Object.FindObjectOfType<SpinWheelGame>().slotDuration = 8f;
             float Left() => 8f - (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 10_000) % 8_000 / 1000f;
-            void RunWhile(Func<bool> condition)
-            {
-                while (condition())
-                {
-                    world.Frame();
-                    Thread.Sleep(5);
-                }
-            }
-            RunWhile(() => Left() < 7f);
-            RunWhile(() => Left() > 1.5f);
+            Assert.True(world.RunUntil(() => Left() >= 7f));
+            Assert.True(world.RunUntil(() => Left() <= 1.5f));
             int spins = Regex.Matches(world.Output.ToString(), "Spin stopped").Count;
             Thread.Sleep((int)((Left() + 0.3f) * 1000));
-            RunWhile(() => Left() > 2.5f);
+            Assert.True(world.RunUntil(() => Left() <= 2.5f));
             Assert.Equal(spins + 1, Regex.Matches(world.Output.ToString(), "Spin stopped").Count);
         }
 
